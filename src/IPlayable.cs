@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public interface IPlayable
+{
+    void DoubleClick(Transform parent);
+
+    void OnScreenOrientationChange();
+}

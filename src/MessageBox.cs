@@ -1,0 +1,36 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class MessageBox  
+{
+	public static MessagePanel Show(string text)
+	{	
+		MessagePanel messPanel = _Show (text);
+		return messPanel;
+	}
+	
+	public static MessagePanel Show(string title, string text)
+	{
+		MessagePanel messPanel = _Show (title, text);
+		return messPanel;
+	}
+
+	private static MessagePanel _Show(string text)
+	{
+		GameObject go = Object.Instantiate (Resources.Load ("MessagePanel", typeof(GameObject))) as GameObject;
+		MessagePanel messPanel = go.GetComponent<MessagePanel> ();
+		messPanel.text.text = text;
+		DialogResult result = messPanel.WaitClickButton();
+		return messPanel;
+	}
+	
+	private static MessagePanel _Show(string title, string text)
+	{
+		GameObject go = Object.Instantiate (Resources.Load ("MessagePanel", typeof(GameObject))) as GameObject;
+		MessagePanel messPanel = go.GetComponent<MessagePanel> ();
+		messPanel.title.text = title;
+		messPanel.text.text = text;
+		DialogResult result = messPanel.WaitClickButton();
+		return messPanel;
+	}
+}
