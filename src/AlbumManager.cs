@@ -74,7 +74,7 @@ public class AlbumManager : MonoBehaviour
     {
         var mp = MessageBox.Show("警告！", "请输入影集名称。");
         // Poll every frame until the dialog returns a result.
-        while (mp.dialog == DialogResult.None)
+        while (mp.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }
@@ -233,11 +233,16 @@ public class AlbumManager : MonoBehaviour
     }
 
     /// <summary>
-    /// m_index walks the album list; this throws if the list is empty. Albums with cached photos
-    /// skip the request.
+    /// m_index walks the album list; with no album the ring is hidden and nothing is loaded. Albums
+    /// with cached photos skip the request.
     /// </summary>
     private void LoadAlbumPhotosConfig()
     {
+        if (m_albumCollection.AlbumList().Count == 0)
+        {
+            m_main.CtrlLoadingAtMain(false);
+            return;
+        }
         //Check the album cache before starting the load photos
         if (m_albumCollection.AlbumList()[m_index].m_photoList.Count > 0)
         {

@@ -20,7 +20,7 @@ public class ApplicationManager : MonoBehaviour
     {
         MessagePanel mp = MessageBox.Show("警告！","确定要退出吗？");
         // Waits a frame at a time until the user answers the dialog.
-        while (mp.dialog == DialogResult.None)
+        while (mp.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }

@@ -95,7 +95,7 @@ public class EditUserPassword : MonoBehaviour
         MessagePanel mp = MessageBox.Show("消息","密码修改成功！");
         // Each dialog coroutine polls every frame until the user answers, then destroys the
         // dialog.
-        while (mp.dialog == DialogResult.None)
+        while (mp.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }
@@ -115,7 +115,7 @@ public class EditUserPassword : MonoBehaviour
     private IEnumerator CheckOldPassword()
     {
         MessagePanel mp = MessageBox.Show("警告！","原密码输入有误。");
-        while (mp.dialog == DialogResult.None)
+        while (mp.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }
@@ -133,7 +133,7 @@ public class EditUserPassword : MonoBehaviour
     private IEnumerator CheckNewPassword()
     {
         MessagePanel mp = MessageBox.Show("警告！","新密码少于6位。");
-        while (mp.dialog == DialogResult.None)
+        while (mp.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }
@@ -151,7 +151,7 @@ public class EditUserPassword : MonoBehaviour
     private IEnumerator CheckTwoPassword()
     {
         MessagePanel mp = MessageBox.Show("警告！","两次输入的密码不符。");
-        while (mp.dialog == DialogResult.None)
+        while (mp.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }

@@ -38,5 +38,6 @@ public class Loading : MonoBehaviour
 
     public void SetPorgress(int percent)
     {
+        m_image.fillAmount = percent / 100f;
     }
 }

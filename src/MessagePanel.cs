@@ -6,7 +6,7 @@ public class MessagePanel : MonoBehaviour
 {
 	public Text title;
 	public Text text;
-	public DialogResult dialog = DialogResult.zero;
+	public DialogResult dialog = DialogResult.WaitClick;
 	
 	bool isClick = false;
 	

@@ -356,6 +356,7 @@ public class Navigation : MonoBehaviour {
 		if (index > -1) {
 			ConfigData.m_imgUrlList.Clear();
 			ConfigData.m_imgLocalPathList.Clear();
+			ConfigData.m_thumbPathList.Clear();
 			ConfigData.m_nameList.Clear();
 			ConfigData.m_VideoList.Clear();
 			ConfigData.m_RatioList.Clear();
@@ -367,6 +368,7 @@ public class Navigation : MonoBehaviour {
 				Photo photo = m_albumCollection.AlbumList ()[count - index - 1].m_photoList [i];
 				ConfigData.m_imgUrlList.Add (photo.m_imgUrl);
 				ConfigData.m_imgLocalPathList.Add( photo.m_localPath );
+				ConfigData.m_thumbPathList.Add( photo.m_thumbPath );
 				ConfigData.m_nameList.Add (photo.m_photoId);
 				ConfigData.m_VideoList.Add (photo.m_videoUrl);
 				ConfigData.m_RatioList.Add (photo.m_ratio);

@@ -237,7 +237,7 @@ public class WebResponseHandler : MonoBehaviour
 	IEnumerator ShowErr(string msg)
 	{
 		MessagePanel mp = MessageBox.Show("错误！", msg);
-		while(mp.dialog == DialogResult.zero )
+		while(mp.dialog == DialogResult.WaitClick )
 		{
 			yield return 1;
 		}

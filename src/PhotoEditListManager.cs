@@ -42,7 +42,7 @@ public class PhotoEditListManager : MonoBehaviour
     IEnumerator _DeleteAlbumCate()
     {
         MessagePanel messBox = MessageBox.Show("警告！", "确定要删除整个影集吗？");
-        while (messBox.dialog == DialogResult.zero)
+        while (messBox.dialog == DialogResult.WaitClick)
         {
             yield return 1;
         }
@@ -68,7 +68,7 @@ public class PhotoEditListManager : MonoBehaviour
     public void DeleteAlbumCateSuccess()
     {
         m_albumCollection.DeleteAlbum(m_albumid);
-        SendMessage("Navigate", 0);
+        SendMessage("Navigate", 0, SendMessageOptions.RequireReceiver);
     }
 
     void ShowPhotoList()

@@ -90,7 +90,9 @@ public class UploadPhotoManager :MonoBehaviour
 	{
 		yield return StartCoroutine(SwitchToggleState(m_modeArr, int.Parse(data[6].ToString())-1));
 		yield return StartCoroutine(SwitchToggleState(m_poseArr, int.Parse(data[7].ToString())-1));
-		yield return StartCoroutine(SwitchToggleState(m_ratioArr, int.Parse(data[8].ToString())-1));
+		// A ratio that the image's own replaced (code 1) is no whole number.
+		float ratio=float.Parse(data[8].ToString());
+		yield return StartCoroutine(SwitchToggleState(m_ratioArr, (ratio==Mathf.Floor(ratio)?(int)ratio:1)-1));
 		yield return StartCoroutine(SwitchAuthToggleState(int.Parse(data[9].ToString())));
 
 	}
@@ -350,6 +352,7 @@ public class UploadPhotoManager :MonoBehaviour
 		else
 		{
 			bytes = texture.EncodeToJPG ();
+			Directory.CreateDirectory(Path.GetDirectoryName(thumbPath));
 			File.WriteAllBytes(thumbPath, bytes);
 		}
 		m_photoPath=thumbPath;
