@@ -31,6 +31,7 @@ public class Loading : MonoBehaviour
     public void CtrlLoading(bool isLoading)
     {
         m_isLoading = isLoading;
+        m_val = 0;
         m_image.fillAmount = 0;
         // Shows or hides the parent, so the ring's container goes with it.
         m_image.transform.parent.gameObject.SetActive(isLoading);
