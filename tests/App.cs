@@ -162,7 +162,8 @@ public static class App
         Start();
         Login(name);
         Do("tap Navigation.Navigate 0");
-        Assert.True(Until(() => !Ring.gameObject.activeInHierarchy));
+        Assert.True(Until(() => Log.Contains("_NetAccess: [") && !Ring.gameObject.activeInHierarchy));
+        Frames(2);
         return id;
     }
 
