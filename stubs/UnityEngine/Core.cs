@@ -18,7 +18,6 @@ namespace UnityEngine
     public static class Time
     {
         public static float time { get; internal set; }
-        public static float deltaTime { get { return Engine.DeltaTime; } }
     }
 
     public static class Mathf
@@ -28,7 +27,6 @@ namespace UnityEngine
         public static float Floor(float f) { return (float)Math.Floor(f); }
         public static float Clamp(float v, float min, float max) { return v < min ? min : v > max ? max : v; }
         public static int Clamp(int v, int min, int max) { return v < min ? min : v > max ? max : v; }
-        public static float Min(float a, float b) { return a < b ? a : b; }
     }
 
     public static class Random

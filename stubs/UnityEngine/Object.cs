@@ -34,7 +34,6 @@ namespace UnityEngine
         public override string ToString() { return name + " (" + GetType().Name + ")"; }
 
         public static void Destroy(Object obj) { if (!ReferenceEquals(obj, null)) Engine.s_destroyQueue.Add(obj); }
-        public static void Destroy(Object obj, float t) { Destroy(obj); }
 
         public static Object Instantiate(Object original)
         {
@@ -49,8 +48,6 @@ namespace UnityEngine
             go.transform.rotation = rotation;
             return o;
         }
-
-        public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate((Object)original); }
 
         public static T FindObjectOfType<T>() where T : Object
         {
@@ -239,9 +236,7 @@ namespace UnityEngine
         public int childCount { get { return m_children.Count; } }
         public Transform GetChild(int index) { return m_children[index]; }
 
-        public void SetParent(Transform p) { SetParent(p, true); }
-
-        public void SetParent(Transform p, bool worldPositionStays)
+        public void SetParent(Transform p)
         {
             if (m_parent != null) m_parent.m_children.Remove(this);
             m_parent = p;

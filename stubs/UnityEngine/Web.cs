@@ -35,19 +35,16 @@ namespace UnityEngine
         }
     }
 
-    public class WWW : IDisposable
+    public class WWW
     {
         volatile bool m_isDone;
         string m_error;
         byte[] m_bytes = new byte[0];
 
-        public string url { get; private set; }
-
         public WWW(string url) : this(url, (WWWForm)null) { }
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             if (url.StartsWith("file:", StringComparison.OrdinalIgnoreCase))
             {
                 string path = "/" + url.Substring(5).TrimStart('/');
@@ -92,8 +89,6 @@ namespace UnityEngine
                 return tex.LoadImage(m_bytes) ? tex : null;
             }
         }
-
-        public void Dispose() { }
     }
 
     public class Texture2D : Texture
