@@ -6,6 +6,9 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
+// The scanner's and targets' events are raised only by the camera, which never starts here.
+#pragma warning disable CS0067
+
 namespace EasyAR
 {
     public enum StorageType { App, Assets, Absolute }
