@@ -179,7 +179,7 @@ namespace UnityEngine
                 if (co.m_owner == (object)owner && (methodName == null || co.m_methodName == methodName)) co.m_done = true;
         }
 
-        internal static void StopCoroutinesInTree(GameObject go)
+        internal static void StopInactiveCoroutines()
         {
             foreach (Coroutine co in s_coroutines)
                 if (!co.m_owner.gameObject.activeInHierarchy) co.m_done = true;

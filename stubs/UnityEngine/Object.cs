@@ -108,7 +108,7 @@ namespace UnityEngine
             if (m_active == value) return;
             m_active = value;
             if (value) Engine.AwakeTree(this);
-            else Engine.StopCoroutinesInTree(this);
+            else Engine.StopInactiveCoroutines();
         }
 
         public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
