@@ -163,31 +163,17 @@ public static class Player
         return handlers.Length > 0 || Fail(path + " does not respond to a click");
     }
 
-    /// <summary>The button of the message panel shown last.</summary>
+    /// <summary>The button of the message panel shown last (panels are instantiated as root objects).</summary>
     static bool Dialog(string button)
     {
         MessagePanel open = null;
-        foreach (MessagePanel p in Objects<MessagePanel>()) open = p;
+        foreach (GameObject root in Roots())
+            if (root.GetComponent<MessagePanel>() != null) open = root.GetComponent<MessagePanel>();
         if (open == null) return Fail("no dialog is open");
         if (button == "ok") open.OK();
         else if (button == "cancel") open.Cancel();
         else open.Ignore();
         return true;
-    }
-
-    static System.Collections.Generic.List<T> Objects<T>() where T : Component
-    {
-        System.Collections.Generic.List<T> list = new System.Collections.Generic.List<T>();
-        foreach (GameObject go in Roots())
-            Collect(go, list);
-        return list;
-    }
-
-    static void Collect<T>(GameObject go, System.Collections.Generic.List<T> list) where T : Component
-    {
-        if (!go.activeSelf) return;
-        list.AddRange(go.GetComponents<T>());
-        for (int i = 0; i < go.transform.childCount; i++) Collect(go.transform.GetChild(i).gameObject, list);
     }
 
     /// <summary>The active root objects, "Main" (which shows nothing) left out.</summary>
