@@ -68,6 +68,7 @@ public class PhotoEditListManager : MonoBehaviour
     public void DeleteAlbumCateSuccess()
     {
         m_albumCollection.DeleteAlbum(m_albumid);
+        NetData.m_currentAlbumIndex = 0;
         SendMessage("Navigate", 0, SendMessageOptions.RequireReceiver);
     }
 

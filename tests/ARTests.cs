@@ -57,10 +57,13 @@ public class ARTests
             Assert.Equal(p.m_pose, t.m_pose);
             Assert.Equal(p.m_ratio == 1 ? 0.75f : p.m_ratio, t.m_ratio);
         }
+        Assert.True(Player.Run("tap ImageTarget-" + photos[1].m_photoId + "/ImageTarget_DynamicLoad_AutoPlay.OnTargetFound"));
+        Assert.True(main.m_Loading.activeSelf && App.Shown("Canvas/Button FullScreen"));
         App.Do("tap Navigation.Navigate 0");
         App.Frames(1);
         Assert.Empty(Targets());
         Assert.False(App.Shown("ImageTarget-" + photos[0].m_photoId));
+        Assert.False(main.m_Loading.activeSelf || App.Shown("Canvas/Button FullScreen"));
     }
 
     [Fact]

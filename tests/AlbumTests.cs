@@ -137,7 +137,12 @@ public class AlbumTests
     public void J12_DeleteAlbum()
     {
         string id = App.StartLoggedIn();
+        string old = App.NewAlbum("Old");
         string cate = App.NewAlbum("A");
+        App.Do("tap Navigation.Navigate 0");
+        Assert.True(App.Until(() => App.Shown("Album_" + old + "/Album Lable/Button View") && !App.Ring.gameObject.activeInHierarchy));
+        App.Do("click Album_" + old + "/Album Lable/Button View");
+        Assert.Equal(1, NetData.m_currentAlbumIndex);
         OpenPhotoList(cate);
         App.Do("tap PhotoEditListManager.DeleteAlbumCate");
         Assert.True(App.Until(() => App.Shown("MessagePanel(Clone)")));
@@ -145,14 +150,17 @@ public class AlbumTests
         App.Do("dialog cancel");
         App.Frames(3);
         Assert.DoesNotContain("a=delete_cate", App.Log);
-        Assert.Single(App.Albums());
+        Assert.Equal(2, App.Albums().Count);
         App.Do("tap PhotoEditListManager.DeleteAlbumCate");
         App.Frames(1);
         App.Do("dialog ok");
-        Assert.True(App.Until(() => App.Albums().Count == 0 && App.Get<Navigation>().NavIndex() == 0));
+        Assert.True(App.Until(() => App.Albums().Count == 1 && App.Get<Navigation>().NavIndex() == 0));
         App.Frames(2);
         Assert.False(App.Shown("Album_" + cate));
-        Assert.Equal("[]", App.Api("get_cate_list", "userid=" + id + "&start=0&length=100"));
+        Assert.DoesNotContain("\"id\":\"" + cate + "\"", App.Api("get_cate_list", "userid=" + id + "&start=0&length=100"));
+        App.Do("tap Navigation.OnMenuSelect 1");
+        Assert.DoesNotContain("Exception", App.Log);
+        Assert.Equal("Old", App.Get<UploadPhotoManager>().m_combCate.captionText.text);
     }
 
     [Fact]

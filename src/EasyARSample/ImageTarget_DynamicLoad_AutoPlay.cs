@@ -142,6 +142,10 @@ namespace EasyARSample
             {
                 return;
             }
+            if (m_found)
+            {
+                OnTargetLost(this);
+            }
             m_player.Close();
             Destroy(m_player.gameObject);
             m_player = null;
