@@ -12,6 +12,7 @@ public class EditUserPassword : MonoBehaviour
     public InputField m_password2;
 
     private UserData m_userData;
+    private string m_newPassword;
     public EditUserPassword(){}
 
     public void ShowEditPassword()
@@ -83,11 +84,30 @@ public class EditUserPassword : MonoBehaviour
         object[] para = new object[2];
         para[0] = "edit_pass";
         para[1] = data;
-        // The stored password changes before the request is sent, and the success dialog shows
-        // without waiting for a server reply.
-        NetData.m_password = password1;
+        // The stored password changes, and the success dialog shows, only when the server
+        // accepts the change (its answer comes as edit_user's, to RefreshUserView).
+        m_newPassword = password1;
         SendMessage("NetAccess", para,  SendMessageOptions.RequireReceiver);
-        StartCoroutine(CloseMesg());
+    }
+
+    void RefreshUserView(bool isSuccess)
+    {
+        if (string.IsNullOrEmpty(m_newPassword))
+        {
+            return;
+        }
+        if (isSuccess)
+        {
+            NetData.m_password = m_newPassword;
+            m_userData.SaveUserInfo();
+            StartCoroutine(CloseMesg());
+        }
+        m_newPassword = null;
+    }
+
+    void OnNetRequestError()
+    {
+        m_newPassword = null;
     }
 
     private IEnumerator CloseMesg()

@@ -346,7 +346,9 @@ public class Navigation : MonoBehaviour {
 		m_DropDown.options.Insert (0, option);
 
 		m_DropDown.captionText.text = m_DropDown.options [0].text;
+		m_DropDown.onValueChanged.RemoveListener (ClickDropdown);
 		m_DropDown.value = 0;
+		m_DropDown.onValueChanged.AddListener (ClickDropdown);
 	}
 
 	private void ClickDropdown(int index)

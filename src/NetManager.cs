@@ -75,6 +75,7 @@ public class WebAccessManager : MonoBehaviour
 			{
 				m_action = "edit_user";
 			}
+			string action = m_action;
 			Logger.Log(NetData.m_url + m_action);
 			WWW www = new WWW(NetData.m_url + m_action, form);
 			yield return www;
@@ -90,7 +91,7 @@ public class WebAccessManager : MonoBehaviour
 				Logger.Log ("_NetAccess: " + strTips);
 
 				Hashtable data = new Hashtable();
-				data.Add("action", m_action);
+				data.Add("action", action);
 				if(!string.IsNullOrEmpty(strTips) && strTips != "null")
 				{
 					JsonData jd = JsonMapper.ToObject(strTips);
@@ -449,7 +450,7 @@ public class WebResponseHandler : MonoBehaviour
 					album.m_userName = items[i]["uid"].ToString();
 				}
 				album.m_sort = int.Parse(items[i]["sort"].ToString());
-				string dateTime = items[i]["date_time"].ToString();
+				string dateTime = items[i]["date_time"] == null ? null : items[i]["date_time"].ToString();
 				if(dateTime != null)
 				{
 					album.m_dateTime = GetTime(dateTime);

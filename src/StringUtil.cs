@@ -103,7 +103,7 @@ public class StringUtil
         {
             itemInfo = substr;
         }
-        else if (!itemInfo.Contains(substr) && !substr.Equals("unknown"))
+        else if (GetItemIndex(itemInfo, substr) < 0 && !substr.Equals("unknown"))
         {
             itemInfo = itemInfo + m_delimiter + substr;
         }

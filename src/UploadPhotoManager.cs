@@ -125,7 +125,6 @@ public class UploadPhotoManager :MonoBehaviour
 			return;
 		}
 		m_type=type;
-		m_isLoading=true;
 		string[] strArr=new string[2];
 		if(m_type==1)
 		{
@@ -153,6 +152,11 @@ public class UploadPhotoManager :MonoBehaviour
 			m_videlUrl=strArr[1];
 			m_fileKey=strArr[1];
 		}
+		else
+		{
+			return;
+		}
+		m_isLoading=true;
 		SendMessage ("SaveToCloud", strArr, SendMessageOptions.RequireReceiver);
 	}
 	private string GetFileExt(string filePath)
@@ -355,6 +359,7 @@ public class UploadPhotoManager :MonoBehaviour
 			Directory.CreateDirectory(Path.GetDirectoryName(thumbPath));
 			File.WriteAllBytes(thumbPath, bytes);
 		}
+		Destroy(texture);
 		m_photoPath=thumbPath;
 	}
 	#endregion

@@ -136,7 +136,8 @@ public class UserHome:MonoBehaviour
 		m_inputList[2].text=m_userData.Mobile;
 		m_inputList[3].text=m_userData.Address;
 		m_inputList[4].text=m_userData.Area;
-		StartCoroutine(ToggleSet(int.Parse(m_userData.Sex)));
+		int sex;
+		StartCoroutine(ToggleSet(int.TryParse(m_userData.Sex, out sex)?sex:-1));
 	}
 	IEnumerator ToggleSet(int index)
 	{

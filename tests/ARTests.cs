@@ -90,6 +90,15 @@ public class ARTests
         string pub = App.Api("add_photo", "userid=" + oid + "&cate_id=" + cate + "&photo=pub" + oid + ".jpg&video=pub.mp4&ext1=1&ext2=1&ext3=2&auth_rule=1").Split('"')[3];
         string priv = App.Api("add_photo", "userid=" + oid + "&cate_id=" + cate + "&photo=priv.jpg&video=priv.mp4&ext1=1&ext2=1&ext3=2&auth_rule=0").Split('"')[3];
         App.StartLoggedIn();
+        // The user previews the second of two albums, logs out and scans as a guest.
+        App.NewAlbum("A");
+        string b = App.NewAlbum("B");
+        App.Do("tap Navigation.Navigate 0");
+        Assert.True(App.Until(() => App.Shown("Album_" + b + "/Album Lable/Button View") && !App.Ring.gameObject.activeInHierarchy));
+        App.Do("click Album_" + b + "/Album Lable/Button View");
+        Assert.Equal(1, App.Get<Navigation>().m_DropDown.value);
+        App.Do("tap Navigation.Navigate 2");
+        App.Do("tap Navigation.LogoutHandler");
         App.Do("tap Navigation.Navigate 1");
 
         App.Do("tap Main.BarCodeSuccess " + oid);

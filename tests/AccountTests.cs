@@ -77,8 +77,11 @@ public class AccountTests
     [Fact]
     public void J4_EditProfile()
     {
-        string id = App.StartLoggedIn();
-        App.Do("tap Navigation.Navigate 2");
+        string name;
+        string id = App.NewUser(out name);
+        App.Api("edit_user", "userid=" + id + "&oldPassword=123456&sex=");
+        App.Start();
+        App.Login(name);
         App.Do("tap UserHome.ShowEdit");
         Assert.True(App.Shown("Canvas/PanelMy/InfoEdit"));
         string[] values = { "小明", "你好", "13800000000", "长安街1号", "北京" };
@@ -86,8 +89,13 @@ public class AccountTests
         App.Frames(4);
         App.Do("toggle UserHome.m_sexToggleList[0] off");
         App.Do("toggle UserHome.m_sexToggleList[1] on");
-        App.Do("tap UserHome.Save");
-        Assert.True(App.Until(() => App.Text("Canvas/PanelMy/UserInfo/Nick") == "小明"));
+        // The album list is asked for before the save is answered: each answer goes to its own handler.
+        Assert.True(Player.Run("tap UserHome.Save"));
+        App.Do("tap Navigation.Navigate 0");
+        Assert.True(App.Until(() => PlayerPrefs.GetString("UserNick") == "小明" && !App.Ring.gameObject.activeInHierarchy));
+        Assert.DoesNotContain("Exception", App.Log);
+        App.Do("tap Navigation.Navigate 2");
+        Assert.Equal("小明", App.Text("Canvas/PanelMy/UserInfo/Nick"));
         Assert.Equal("男", App.Text("Canvas/PanelMy/UserInfo/Sex"));
         Assert.Equal("长安街1号", App.Text("Canvas/PanelMy/UserInfo/Address"));
         Assert.Equal("北京", PlayerPrefs.GetString("Area"));
@@ -132,6 +140,20 @@ public class AccountTests
         Assert.True(App.Until(() => App.Shown("MessagePanel(Clone)")));
         App.Do("dialog ok");
         App.Login(name, "abcdef");
+
+        // A change that the server refuses (the password was changed elsewhere) keeps the old one.
+        Assert.True(App.Until(() => PlayerPrefs.HasKey("UserId")));
+        App.Api("edit_user", "userid=" + id + "&oldPassword=abcdef&password=zzzzzz");
+        App.Do("tap EditUserPassword.ShowEditPassword");
+        App.Do("type EditUserPassword.m_oldPassword abcdef");
+        App.Do("type EditUserPassword.m_password1 qwerty");
+        App.Do("type EditUserPassword.m_password2 qwerty");
+        App.Do("tap EditUserPassword.EditPassword");
+        Assert.True(App.Until(() => App.Log.Contains("\"err_code\":\"5\"")));
+        App.Frames(3);
+        Assert.False(App.Shown("MessagePanel(Clone)"));
+        Assert.True(App.Shown("Canvas/PanelEditPassword"));
+        Assert.Equal("abcdef", NetData.m_password);
     }
 
     [Fact]

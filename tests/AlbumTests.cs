@@ -198,5 +198,12 @@ public class AlbumTests
         App.Do("tap UploadPhotoManager.PickMedia 1");
         App.Do("pick " + App.SaveFile("p.jpg", App.Image(100, 100)));
         Assert.True(App.Until(() => App.Get<UploadPhotoManager>().m_txtPercent1.text == "上传完毕。"));
+
+        // A pick that comes back with no file leaves the picker free for the next one.
+        App.Do("tap UploadPhotoManager.PickMedia 2");
+        App.Do("pick");
+        App.Do("tap UploadPhotoManager.PickMedia 2");
+        App.Do("pick " + App.SaveFile("v.mp4", new byte[] { 1, 2, 3 }));
+        Assert.True(App.Until(() => App.Get<UploadPhotoManager>().m_txtPercent2.text == "上传完毕。"));
     }
 }

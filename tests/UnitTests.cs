@@ -22,6 +22,7 @@ public class UnitTests
         Assert.Equal("x", u.JoinInfo("", "x"));
         Assert.Equal("a,x", u.JoinInfo("a", "x"));
         Assert.Equal("a,x", u.JoinInfo("a,x", "x"));
+        Assert.Equal("ab,a", u.JoinInfo("ab", "a"));
         Assert.Equal("a", u.JoinInfo("a", "unknown"));
         Assert.Equal("a,x,c", u.InsertAtPos("a,b,c", "x", 1));
         Assert.Equal("a,b,,x", u.InsertAtPos("a,b", "x", 3));
