@@ -81,12 +81,12 @@ public class AlbumItem : MonoBehaviour
         }
 
         savePath = item.m_thumbPath;
-        bool isExit = System.IO.File.Exists(savePath);
+        bool exists = System.IO.File.Exists(savePath);
 
         WWW www = null;
         // Only download when no cached thumbnail exists; in both cases the image is then read back
         // from disk.
-        if (!isExit)
+        if (!exists)
         {
             www = new WWW(url);
             yield return www;
@@ -94,7 +94,7 @@ public class AlbumItem : MonoBehaviour
             // AlbumPhotosShowComplete.
             if (www.error != null)
             {
-                Logger.Log(www.error + "," + url + "," + isExit);
+                Logger.Log(www.error + "," + url + "," + exists);
                 Next();
                 yield break;//如果出现错误　退出协程
             }
@@ -120,7 +120,7 @@ public class AlbumItem : MonoBehaviour
         yield return www;
         if (www.error != null)
         {
-            Logger.Log(www.error + "," + url + "," + isExit);
+            Logger.Log(www.error + "," + url + "," + exists);
             Next();
             yield break;//如果出现错误　退出协程
         }

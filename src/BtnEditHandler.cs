@@ -12,9 +12,9 @@ public class BtnEditHandler : MonoBehaviour ,IPointerClickHandler{
     {
         // The grandparent's name carries a six-character prefix that is cut off to leave the album
         // key; a shorter name makes Substring throw.
-        string photo_name = this.transform.parent.parent.name;
-        photo_name = photo_name.Substring(6, photo_name.Length - 6);
+        string album_id = this.transform.parent.parent.name;
+        album_id = album_id.Substring(6, album_id.Length - 6);
         
-        m_manager.EditAlbumHandler(photo_name);
+        m_manager.EditAlbumHandler(album_id);
     }
 }

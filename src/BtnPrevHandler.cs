@@ -12,9 +12,9 @@ public class BtnPrevHandler : MonoBehaviour ,IPointerClickHandler{
     {
         // Same naming rule as the edit button: the first six characters of the grandparent's name
         // are dropped.
-        string photo_name = this.transform.parent.parent.name;
-        photo_name = photo_name.Substring(6, photo_name.Length - 6);
+        string album_id = this.transform.parent.parent.name;
+        album_id = album_id.Substring(6, album_id.Length - 6);
 
-        m_manager.PrevAlbumHandler(photo_name);
+        m_manager.PrevAlbumHandler(album_id);
     }
 }

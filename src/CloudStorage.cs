@@ -9,11 +9,11 @@ public class CloudStorage : MonoBehaviour
  {
 	private int m_type;
 	private AndroidJavaObject  m_activity ;
-	private string m_audiokey;
+	private string m_fileKey;
 	// Use this for initialization
 	void Start()
 	{
-		m_audiokey = string.Empty;
+		m_fileKey = string.Empty;
 		if (Application.platform == RuntimePlatform.Android)
 		{
 			// m_activity is set only on Android, so PerformCommand on any other platform has no
@@ -54,7 +54,7 @@ public class CloudStorage : MonoBehaviour
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 		{
 			// data[1] is kept as the key of the item being saved; data needs at least two entries.
-			m_audiokey = data[1];
+			m_fileKey = data[1];
 		    PerformCommand("Save", data);
 		}
 
@@ -67,13 +67,13 @@ public class CloudStorage : MonoBehaviour
     {
 		if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
 		{
-			var data1 = new string[2];
-			data1[0] = (string)data[0];
-			data1[1] = (string)data[1];
-			m_audiokey = data1[1];
+			var args = new string[2];
+			args[0] = (string)data[0];
+			args[1] = (string)data[1];
+			m_fileKey = args[1];
 			// m_type is stored so the success callback can report which kind of item was loaded.
 			m_type = (int)data[2];
-		    PerformCommand("Load", data1);
+		    PerformCommand("Load", args);
 		}
       }
     public void DeleteFromCloud(string[] data)
@@ -110,9 +110,9 @@ public class CloudStorage : MonoBehaviour
 		{
 			case "setKeySuccess":
                 {
-                    var data1 = new string[1];
-                    data1[0] = "url";
-                    ReqMediaUrl(data1);
+                    var args = new string[1];
+                    args[0] = "url";
+                    ReqMediaUrl(args);
                 }
                 break;
 			case "uploadFail":

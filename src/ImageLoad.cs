@@ -58,10 +58,10 @@ public class ImageLoad : MonoBehaviour {
         savePath = ConfigData.m_thumbPathList[m_index];
 
         // A cached file is read from disk instead of downloading again.
-        bool isExit = File.Exists(savePath);
+        bool exists = File.Exists(savePath);
         
         WWW www = null;
-        if(!isExit)
+        if(!exists)
         {
             www = new WWW(url);
             yield return www;

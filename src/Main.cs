@@ -45,8 +45,8 @@ public class Main : MonoBehaviour {
     private Loading m_LoadingCtrl;
 
     private List<GameObject> m_targetList = new List<GameObject>();
-    private List<EasyARSample.ImageTarget_DynamicLoad_AutoPlay> m_targetBehavior1 = new List<EasyARSample.ImageTarget_DynamicLoad_AutoPlay>();
-    private List<EasyARSample.ImageTarget_DynamicLoad_ManualPlay> m_targetBehavior2 = new List<EasyARSample.ImageTarget_DynamicLoad_ManualPlay>();
+    private List<EasyARSample.ImageTarget_DynamicLoad_AutoPlay> m_autoPlayTargets = new List<EasyARSample.ImageTarget_DynamicLoad_AutoPlay>();
+    private List<EasyARSample.ImageTarget_DynamicLoad_ManualPlay> m_manualPlayTargets = new List<EasyARSample.ImageTarget_DynamicLoad_ManualPlay>();
     private EasyAR.TrackerBehaviour tracker;
     public GameObject m_Loading;
 
@@ -306,7 +306,7 @@ public class Main : MonoBehaviour {
                 m_inputController.AddPlayable(target1);
 
                 target1.gameObject.SetActive(true);
-                m_targetBehavior1.Add(target1);
+                m_autoPlayTargets.Add(target1);
             }
             else if (ConfigData.m_modeList[i] == 2)
             {
@@ -325,7 +325,7 @@ public class Main : MonoBehaviour {
                 m_inputController.AddPlayable(target2);
 
                 target2.gameObject.SetActive(true);
-                m_targetBehavior2.Add(target2);
+                m_manualPlayTargets.Add(target2);
             }
         }
 
@@ -342,22 +342,22 @@ public class Main : MonoBehaviour {
         // Drops the input controller's playables first so none refers to a target destroyed below.
         m_inputController.Destroy();
 
-        foreach (EasyARSample.ImageTarget_DynamicLoad_AutoPlay target1 in m_targetBehavior1)
+        foreach (EasyARSample.ImageTarget_DynamicLoad_AutoPlay target1 in m_autoPlayTargets)
         {
             target1.UnLoadVideo();
             target1.UnBind(tracker);
             target1.UnloadFromAllTrackers();
         }
-        m_targetBehavior1.Clear();
+        m_autoPlayTargets.Clear();
 
 
-        foreach (EasyARSample.ImageTarget_DynamicLoad_ManualPlay target2 in m_targetBehavior2)
+        foreach (EasyARSample.ImageTarget_DynamicLoad_ManualPlay target2 in m_manualPlayTargets)
         {
             target2.UnLoadVideo();
             target2.UnBind(tracker);
             target2.UnloadFromAllTrackers();
         }
-        m_targetBehavior2.Clear();
+        m_manualPlayTargets.Clear();
 
 
         foreach (GameObject target in m_targetList)

@@ -220,11 +220,11 @@ public class Navigation : MonoBehaviour {
 
 		// Values after the id: "no options" tells FormManager to leave out a field; the two 1s are
 		// passed on to GetPhotoListConfig.
-		object[] g = {m_businessId, "no options", 1, 1};
+		object[] args = {m_businessId, "no options", 1, 1};
 
 		ConfigData.ClearConfigData();
 
-		SendMessage ("GetPhotoListConfig", g);
+		SendMessage ("GetPhotoListConfig", args);
 		m_businessId = string.Empty;
 	}
 
@@ -240,10 +240,10 @@ public class Navigation : MonoBehaviour {
 		m_businessId = barcode;
 		NetData.m_reqState = 2;
 
-		object[] d = {m_businessId, null};
-		object[] e = {APIConst.SHOW_USER, d};
+		object[] userData = {m_businessId, null};
+		object[] args = {APIConst.SHOW_USER, userData};
 
-		SendMessage ("NetAccess", e);
+		SendMessage ("NetAccess", args);
 	}
 
 	public void MenuVisible()

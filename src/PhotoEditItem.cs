@@ -40,10 +40,10 @@ public class PhotoEditItem : MonoBehaviour
 		}
 		
 		savePath = m_photo.m_thumbPath;
-		bool isExit = System.IO.File.Exists(savePath);
+		bool exists = System.IO.File.Exists(savePath);
 
 		WWW www = null;
-		if (!isExit) 
+		if (!exists) 
 		{
 			Logger.Log(url);
 			www = new WWW(url);
@@ -71,7 +71,7 @@ public class PhotoEditItem : MonoBehaviour
 		yield return www;
 		if (www.error != null)
 		{
-			Logger.Log(www.error + "," + url + "," + isExit);	
+			Logger.Log(www.error + "," + url + "," + exists);	
 		}
 		else
 		{

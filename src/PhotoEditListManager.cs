@@ -98,11 +98,11 @@ public class PhotoEditListManager : MonoBehaviour
 	
 	public void DestroyAll()
 	{
-		foreach(PhotoEditItem pwj in m_photoList)
+		foreach(PhotoEditItem item in m_photoList)
 		{
-			pwj.DestroyMe ();
-			pwj.name = pwj.name + pwj.name + "_delete";
-			Destroy(pwj.gameObject);
+			item.DestroyMe ();
+			item.name = item.name + item.name + "_delete";
+			Destroy(item.gameObject);
 		}
 		m_photoList.Clear();
 	}

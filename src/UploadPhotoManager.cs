@@ -337,18 +337,18 @@ public class UploadPhotoManager :MonoBehaviour
 		byte[] bytes=File.ReadAllBytes(path);
 		texture.LoadImage(bytes);
 		int newWidth=texture.width;
-		bool r=false;
+		bool resize=false;
 		if(texture.width>640)
 		{
 			newWidth=640;
-			r=true;
+			resize=true;
 		}
 		else if(texture.height>640)
 		{
 			newWidth=(int)(640f*texture.width/texture.height);
-			r=true;
+			resize=true;
 		}
-		if(r)
+		if(resize)
 		{
 			TextureUtil util=new TextureUtil();
 			util.SaveThumb(texture, thumbPath, newWidth);
