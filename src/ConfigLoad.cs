@@ -31,10 +31,6 @@ public class ConfigLoad : MonoBehaviour
 
     private IEnumerator _Load()
     {
-        string accessKey = string.Empty;
-        string screctKey = string.Empty;
-        string bucketName = string.Empty;
-
         IsVerify = "false";
         
         

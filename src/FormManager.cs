@@ -1,13 +1,10 @@
 using UnityEngine;
-using System.Collections.Generic;
 
 /// <summary>
 /// Builds the POST form for each API action; each builder reads data by fixed position, so callers
 /// must keep the array order and length.
 /// </summary>
 public class FormManager {
-
-	static Dictionary<string, int> cr;
 
 	public WWWForm GenForm(string action, object[] data)
 	{

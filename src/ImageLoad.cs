@@ -8,7 +8,6 @@ using LitJson;
 public class ImageLoad : MonoBehaviour {
 
     private int m_index;
-    private FileStream m_fs;
     private TextureUtil m_util;
 
 	// Use this for initialization

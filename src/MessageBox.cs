@@ -5,14 +5,12 @@ public static class MessageBox
 {
 	public static MessagePanel Show(string text)
 	{	
-		MessagePanel messPanel = _Show (text);
-		return messPanel;
+		return _Show (text);
 	}
 	
 	public static MessagePanel Show(string title, string text)
 	{
-		MessagePanel messPanel = _Show (title, text);
-		return messPanel;
+		return _Show (title, text);
 	}
 
 	private static MessagePanel _Show(string text)
@@ -20,7 +18,7 @@ public static class MessageBox
 		GameObject go = Object.Instantiate (Resources.Load ("MessagePanel", typeof(GameObject))) as GameObject;
 		MessagePanel messPanel = go.GetComponent<MessagePanel> ();
 		messPanel.text.text = text;
-		DialogResult result = messPanel.WaitClickButton();
+		messPanel.WaitClickButton();
 		return messPanel;
 	}
 	
@@ -30,7 +28,7 @@ public static class MessageBox
 		MessagePanel messPanel = go.GetComponent<MessagePanel> ();
 		messPanel.title.text = title;
 		messPanel.text.text = text;
-		DialogResult result = messPanel.WaitClickButton();
+		messPanel.WaitClickButton();
 		return messPanel;
 	}
 }

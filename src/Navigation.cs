@@ -249,9 +249,7 @@ public class Navigation : MonoBehaviour {
 	public void MenuVisible()
 	{
 		if (NetData.m_isLogin) {
-			bool v = m_menu.activeSelf;
-			v = !v;
-			m_menu.SetActive (v);
+			m_menu.SetActive (!m_menu.activeSelf);
 		}
 	}
 
@@ -383,8 +381,6 @@ public class Navigation : MonoBehaviour {
 		}
 	}
 
-	private static int tempValue = -1;
-
 	private bool NotOutOfIndex(int value)
 	{
 		if (value > -1 && value < m_mainToggleArray.Length) {
@@ -407,7 +403,6 @@ public class Navigation : MonoBehaviour {
 
 		if (m_isUpdateState) {
 			m_isUpdateState = false;
-			tempValue = -1;
 
 			SendMessage ("OnCompleteUpdateNavigationState");
 		}

@@ -101,7 +101,6 @@ public class WebAccessManager : MonoBehaviour
 						{
 							if(jd[key].IsObject)
 							{
-								string p = JsonMapper.ToJson(jd[key]);
 								data.Add(key, JsonMapper.ToJson(jd[key]));
 							}
 							else
@@ -212,7 +211,6 @@ public class WebResponseHandler : MonoBehaviour
 		if(data.ContainsKey("err_code"))
 		{
 			Debug.Log(data["err_code"] + ":" + data["err_mess"]);
-			string error_code = data["err_code"].ToString();
 			string err_mess = data["err_mess"].ToString();
 			StartCoroutine(ShowErr(err_mess));
 		}
