@@ -338,14 +338,14 @@ public class UploadPhotoManager :MonoBehaviour
 		texture.LoadImage(bytes);
 		int newWidth=texture.width;
 		bool resize=false;
-		if(texture.width>640)
+		if(texture.width>ConfigData.THUMB_WIDTH)
 		{
-			newWidth=640;
+			newWidth=ConfigData.THUMB_WIDTH;
 			resize=true;
 		}
-		else if(texture.height>640)
+		else if(texture.height>ConfigData.THUMB_WIDTH)
 		{
-			newWidth=(int)(640f*texture.width/texture.height);
+			newWidth=(int)((float)ConfigData.THUMB_WIDTH*texture.width/texture.height);
 			resize=true;
 		}
 		if(resize)
