@@ -1,4 +1,4 @@
-// AR jobs (issue 8). The SDK stand-in refuses the licence key, so no camera finds a code or a
+// AR jobs. The SDK stand-in refuses the licence key, so no camera finds a code or a
 // target: these begin behind that check, with Main.BarCodeSuccess and the targets' found handlers.
 using System.Collections.Generic;
 using EasyAR;
@@ -33,7 +33,7 @@ public class ARTests
     static Photo[] PhotosOf(string cate) { return App.Collection.FindAlbum(NetData.m_userId, cate).m_photoList.ToArray(); }
 
     [Fact]
-    public void J14_PreviewAnAlbum()
+    public void PreviewAnAlbum()
     {
         string[] cates = TwoAlbums();
         Preview(cates[0]);
@@ -67,7 +67,7 @@ public class ARTests
     }
 
     [Fact]
-    public void J15_SwitchAlbumInTheARView()
+    public void SwitchAlbumInTheARView()
     {
         string[] cates = TwoAlbums();
         Preview(cates[0]);
@@ -80,7 +80,7 @@ public class ARTests
     }
 
     [Fact]
-    public void J16_ScanAUsersCode()
+    public void ScanAUsersCode()
     {
         string other;
         string oid = App.NewUser(out other);
@@ -123,7 +123,7 @@ public class ARTests
     }
 
     [Fact]
-    public void J17_PlaybackAndFullScreen()
+    public void PlaybackAndFullScreen()
     {
         string[] cates = TwoAlbums();
         Preview(cates[0]);
@@ -171,7 +171,7 @@ public class ARTests
     }
 
     [Fact]
-    public void J18_Glasses()
+    public void Glasses()
     {
         App.Start();
         App.Do("tap Navigation.Navigate 1");

@@ -1,4 +1,4 @@
-// Starting the app (issue 4) and the account jobs (issue 5), through the player's scene.
+// Starting the app and the account jobs, through the player's scene.
 using EasyAR;
 using UnityEngine;
 using Xunit;
@@ -6,7 +6,7 @@ using Xunit;
 public class AccountTests
 {
     [Fact]
-    public void J1_StartShowsLoginThenPhotosOnceLoggedIn()
+    public void StartShowsLoginThenPhotosOnceLoggedIn()
     {
         App.Start();
         Assert.Equal(2, App.Get<Navigation>().NavIndex());
@@ -28,7 +28,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J2_RegisterStoresTheUserOnce()
+    public void RegisterStoresTheUserOnce()
     {
         App.Start();
         App.Do("tap WebAccessManager.WebTest");
@@ -40,7 +40,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J3_LoginShowsUserHome()
+    public void LoginShowsUserHome()
     {
         string name;
         string id = App.NewUser(out name);
@@ -75,7 +75,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J4_EditProfile()
+    public void EditProfile()
     {
         string name;
         string id = App.NewUser(out name);
@@ -116,7 +116,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J5_ChangePassword()
+    public void ChangePassword()
     {
         string id = App.StartLoggedIn();
         string name = NetData.m_username;
@@ -157,7 +157,7 @@ public class AccountTests
     }
 
     [Fact]
-    public void J6_LogoutForgetsTheUser()
+    public void LogoutForgetsTheUser()
     {
         App.StartLoggedIn();
         App.NewAlbum("album");

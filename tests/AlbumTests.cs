@@ -1,4 +1,4 @@
-// Album jobs (issue 6) and the upload job (issue 7), through the player's scene.
+// Album jobs and the upload job, through the player's scene.
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -23,7 +23,7 @@ public class AlbumTests
     static Photo[] Photos(int album = 0) { return App.Albums()[album].m_photoList.ToArray(); }
 
     [Fact]
-    public void J7_AlbumListFromTheServer()
+    public void AlbumListFromTheServer()
     {
         string id = App.StartLoggedIn();
         Assert.Equal(0, Content.childCount);
@@ -55,7 +55,7 @@ public class AlbumTests
     static int Count(string text, string part) { return (text.Length - text.Replace(part, "").Length) / part.Length; }
 
     [Fact]
-    public void J8_NewAlbum()
+    public void NewAlbum()
     {
         App.StartLoggedIn();
         App.Do("tap Navigation.MenuVisible");
@@ -79,7 +79,7 @@ public class AlbumTests
     }
 
     [Fact]
-    public void J9_J10_PhotoListAndDeletePhoto()
+    public void PhotoListAndDeletePhoto()
     {
         string id = App.StartLoggedIn();
         string cate = App.NewAlbum("A");
@@ -102,7 +102,7 @@ public class AlbumTests
     }
 
     [Fact]
-    public void J11_EditPhoto()
+    public void EditPhoto()
     {
         string id = App.StartLoggedIn();
         string a = App.NewAlbum("A");
@@ -134,7 +134,7 @@ public class AlbumTests
     }
 
     [Fact]
-    public void J12_DeleteAlbum()
+    public void DeleteAlbum()
     {
         string id = App.StartLoggedIn();
         string old = App.NewAlbum("Old");
@@ -164,7 +164,7 @@ public class AlbumTests
     }
 
     [Fact]
-    public void J13_UploadNewItem()
+    public void UploadNewItem()
     {
         foreach (int[] size in new[] { new[] { 1280, 960, 640, 480 }, new[] { 300, 200, 300, 200 } })
         {

@@ -1,4 +1,4 @@
-// The remaining jobs (issue 9), through the player's scene.
+// The remaining jobs, through the player's scene.
 using System.Net;
 using System.Net.Http;
 using UnityEngine;
@@ -7,7 +7,7 @@ using Xunit;
 public class OtherTests
 {
     [Fact]
-    public void J19_QuitAsksFirst()
+    public void QuitAsksFirst()
     {
         App.Start();
         App.Do("key escape");
@@ -25,7 +25,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J20_PublishedConfigOfAUser()
+    public void PublishedConfigOfAUser()
     {
         string name;
         string oid = App.NewUser(out name);
@@ -51,7 +51,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J21_CloudLoadAndDelete()
+    public void CloudLoadAndDelete()
     {
         App.Start();
         string key = "cloud" + System.Guid.NewGuid().ToString("N") + ".jpg";
@@ -72,7 +72,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J22_MessageBoxes()
+    public void MessageBoxes()
     {
         App.Start();
         MessagePanel one = MessageBox.Show("plain");
@@ -100,7 +100,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J23_LoadingRing()
+    public void LoadingRing()
     {
         App.Start();
         Loading loading = App.Get<Loading>();
@@ -118,7 +118,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J24_MenuAndNavigation()
+    public void MenuAndNavigation()
     {
         App.Start();
         App.Do("tap Navigation.MenuVisible");
@@ -156,7 +156,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J25_ToggleLook()
+    public void ToggleLook()
     {
         App.Start();
         UnityEngine.UI.Toggle t = App.Get<Navigation>().m_mainToggleArray[0];
@@ -171,7 +171,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J26_OnScreenLog()
+    public void OnScreenLog()
     {
         App.Start();
         Logger.Log("late");
@@ -184,7 +184,7 @@ public class OtherTests
     }
 
     [Fact]
-    public void J27_BundledData()
+    public void BundledData()
     {
         LocaleData.m_duration = 0;
         LocaleData.LoadConfig();

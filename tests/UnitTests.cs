@@ -1,4 +1,4 @@
-// The calls that need no scene (issue 2).
+// The calls that need no scene.
 using System.Collections.Generic;
 using System.IO;
 using System.Text;
